@@ -1,7 +1,6 @@
 using System;
 using System.ServiceProcess;
 using System.Threading;
-using Valbeto.Evolution.Caching;
 using Valbeto.Evolution.ScheduledJobs;
 using Valbeto.Evolution.ScheduledJobs.Jobs;
 using Valbeto.Evolution.Extensibility.Version1;

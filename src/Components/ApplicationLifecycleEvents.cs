@@ -1,0 +1,10 @@
+namespace Valbeto.Evolution.Components
+{
+	public static class ApplicationLifecycleEvents
+	{
+		public static void OnApplicationStarting(object sender)
+		{
+			EvolutionRuntime.WorkerComponents.EventBus.Publish("ApplicationStarting", sender);
+		}
+	}
+}

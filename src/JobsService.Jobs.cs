@@ -1,0 +1,10 @@
+namespace Valbeto.Jobs.Server
+{
+	public partial class JobsService
+	{
+		public void StartJobs()
+		{
+			OnStart(null);
+		}
+	}
+}
