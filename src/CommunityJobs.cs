@@ -41,6 +41,7 @@ namespace Valbeto.Jobs.Server
 				{
 					Valbeto.Evolution.Components.EvolutionRuntime.SetEntryThread();
 					Valbeto.Evolution.Components.EvolutionRuntime.RunFatalApplication("The community application failed to correctly process its system started events.", ex);
+					SystemEvents.SystemEvents.FireSystemStarted_Completed();
 					Environment.Exit(1);
 				}
 				finally

@@ -19,6 +19,8 @@ namespace Valbeto.Jobs.Server
 		[DllImport("Kernel32")]
 		public static extern bool SetConsoleCtrlHandler(HandlerRoutine Handler, bool Add);
 
+		private static HandlerRoutine _handler;
+
 		public static void RunAsConsoleApp()
 		{
 		    var exitEvent = new System.Threading.ManualResetEvent(false);
@@ -35,7 +37,7 @@ namespace Valbeto.Jobs.Server
 
 			// Every console control signal, including close, logoff and shutdown, releases the
 			// wait; returning true marks the signal as handled.
-			SetConsoleCtrlHandler(delegate (CtrlTypes ctrlType)
+			SetConsoleCtrlHandler(_handler = delegate (CtrlTypes ctrlType)
 			{
 				switch (ctrlType)
 				{

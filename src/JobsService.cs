@@ -7,15 +7,12 @@ namespace Valbeto.Jobs.Server
 	{
 		protected override void OnStart(string[] args)
 		{
-			CommunityJobs.StartJobs(CancellationToken.None);
+			CommunityJobs.StartJobs(_cancellation.Token);
 		}
 
-		/// <summary>
-		/// Stopping the service does not stop the jobs directly, because the start passed
-		/// CancellationToken.None.
-		/// </summary>
 		protected override void OnStop()
 		{
+			_cancellation.Cancel();
 		}
 	}
 }
