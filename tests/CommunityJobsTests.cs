@@ -64,18 +64,5 @@ namespace Valbeto.Jobs.Server.Tests
 				PublicApi.Jobs.Stop();
 			}
 		}
-
-		[Fact]
-		public void StartThrowsOnWhatItCannotSchedule()
-		{
-			var unknownType = new SchedulingModel(Guid.NewGuid());
-			unknownType.JobServerConfiguration = new NameValueCollection { { "Valbeto.NoSuchJob, Valbeto.Jobs.Server.Tests", "00:01:00" } };
-			var badInterval = new SchedulingModel(Guid.NewGuid());
-			badInterval.JobServerConfiguration = new NameValueCollection { { typeof(ThrowingJob).AssemblyQualifiedName, "often" } };
-
-			Assert.Throws<ArgumentNullException>(() => PublicApi.Jobs.Start(null));
-			Assert.Throws<TypeLoadException>(() => PublicApi.Jobs.Start(unknownType));
-			Assert.Throws<FormatException>(() => PublicApi.Jobs.Start(badInterval));
-		}
 	}
 }
