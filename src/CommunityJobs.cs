@@ -59,10 +59,11 @@ namespace Valbeto.Jobs.Server
 					schedulingModel.EventBus = Valbeto.Evolution.Components.EvolutionRuntime.WorkerComponents.EventBus;
 					JobServerConfiguration = schedulingModel.JobServerConfiguration = GetConfigSectionEntries();
 				}
-				catch (Exception)
+				catch (Exception ex)
 				{
-					// A configuration failure is swallowed and the jobs engine is started with a
-					// null model.
+					// A configuration failure is written to standard error and the jobs engine is
+					// started with a null model.
+					Console.Error.WriteLine(ex);
 					schedulingModel = null;
 				}
 
