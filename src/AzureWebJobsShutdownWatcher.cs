@@ -64,25 +64,21 @@ namespace Valbeto.Jobs.Server
 									if (serviceProvider != null)
 									{
 										// find the default lifetime reporting service
-										var lifetimeType = Type.GetType("Microsoft.Extensions.Hosting.IHostApplicationLifetime, Microsoft.Extensions.Hosting.Abstractions");
-										var lifetime = serviceProvider.GetService(lifetimeType);
+										var lifetime = serviceProvider.GetService(hostApplicationLifetimeType);
 										if (lifetime != null)
 										{
 											// get the cancellation token from the registered service
-											var stoppingTokenProp = lifetimeType.GetProperty("ApplicationStopping");
+											var stoppingTokenProp = hostApplicationLifetimeType.GetProperty("ApplicationStopping");
 											var stoppingTokenObj = stoppingTokenProp?.GetValue(lifetime, new object[] { });
 											if (stoppingTokenObj != null)
 											{
 												// Nothing is registered when no handler has been
 												// set, so the handler has to be assigned before
 												// detection runs.
-												if (stoppingTokenObj is CancellationToken stoppingTokenProp1 && _handler != null)
+												if (stoppingTokenObj is CancellationToken stoppingToken && _handler != null)
 												{
 													// register for the service to request a shutdown
-													CancellationTokenRegistration registration = default;
-													registration = stoppingTokenProp1.Register(_handler);
-
-													_shutdownRegistration = registration;
+													_shutdownRegistration = stoppingToken.Register(_handler);
 												}
 											}
 										}
@@ -105,11 +101,7 @@ namespace Valbeto.Jobs.Server
 									if (tokenSource != null && _handler != null)
 									{
 										// wire up the handler for when the application closing
-										CancellationTokenRegistration registration = default;
-										registration = tokenSource.Token.Register(_handler);
-
-										_shutdownRegistration = registration;
-
+										_shutdownRegistration = tokenSource.Token.Register(_handler);
 									}
 								}
 							}
