@@ -73,7 +73,7 @@ namespace Valbeto.Jobs.Server
 
 					// Stop is registered only after a successful start, so cancelling earlier
 					// triggers no shutdown; with CancellationToken.None it never runs.
-					cancellationToken.Register(new Action(() => Stop()));
+					cancellationToken.Register(Stop);
 				}
 				catch (Exception ex)
 				{
