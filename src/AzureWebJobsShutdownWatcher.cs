@@ -49,7 +49,7 @@ namespace Valbeto.Jobs.Server
 							// The fields below are looked up by reflection on this type itself, so
 							// when it declares no _context or _tokenSource field, that branch does
 							// nothing.
-							var currentType = typeof(AzureWebJobsShutdownWatcher).Assembly.GetType("Valbeto.Jobs.Server.AzureWebJobsShutdownWatcher");
+							var currentType = typeof(AzureWebJobsShutdownWatcher);
 
 							// detect if the current hosted environment is Azure/Aspnet Core
 							var contextField = currentType.GetField("_context", BindingFlags.NonPublic | BindingFlags.GetField | BindingFlags.Static);
